@@ -1,0 +1,9 @@
+namespace valmetra.Standard.Teams
+{
+    public enum AttachType
+    {
+        AdaptiveCard,
+        HeroCard,
+        Image
+    }
+}
